@@ -1,6 +1,5 @@
 using PSC.UseFul;
 using System.Data.SqlClient;
-using NDLib;
 
 namespace QUADARIO.Security
 {

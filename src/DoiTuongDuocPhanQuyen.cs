@@ -1,5 +1,4 @@
 using PSC.UseFul;
-using NDLib;
 
 namespace QUADARIO.Security
 {

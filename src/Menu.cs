@@ -1,6 +1,5 @@
 using PSC.UseFul;
 using System.Collections.Generic;
-using NDLib;
 
 namespace QUADARIO.Security
 {

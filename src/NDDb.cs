@@ -1,4 +1,3 @@
-using PSC.UseFul.Framework.OperationResult;
 namespace QUADARIO.Security
 {
     /// <summary>

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
-using VALRIVIA.UseFul;
+using PSC.UseFul;
 using Microsoft.SqlServer.Server;
-using HRM.Infrastructure.Data;
-using HRM.Infrastructure.Enums;
-using HRM.Infraestructure;
 using System.Collections.Concurrent;
-using HRM.Infrastructure.Log;
-using VALRIVIA.HRM.Helper.Security;
 namespace QUADARIO.Security
 {
     public partial class NguoiDung : Entity<NguoiDung>

@@ -6,7 +6,6 @@ using System.Security.AccessControl;
 using QUADARIO;
 using Newtonsoft.Json;
 using PSC;
-using PSC.Framework;
 using PSC.UseFul;
 
 namespace QUADARIO.Security

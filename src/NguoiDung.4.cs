@@ -5,8 +5,6 @@ using System.Web.Configuration;
 using System.Web.Security;
 using System.Transactions;
 using PSC;
-using PSC.Framework.Util;
-using PSC.Framework.Data;
 using System.Xml.XPath;
 
 namespace QUADARIO.Security

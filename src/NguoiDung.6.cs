@@ -2,8 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using PSC;
 using HRM;
-using ND.Common;
-using BaseLib;
 
 
 namespace QUADARIO.Security

@@ -1,9 +1,5 @@
-using Luc.Data;
-using PSC.UseFul.Extended;
 using PSC.UseFul;
 using HRM.Domain;
-using AGS.Notification;
-using RLib.Account;
 
 namespace QUADARIO.Security
 {

@@ -1,6 +1,4 @@
 using HRM.Domain;
-using QUADARIO.Cache;
-using QUADARIO.Security.Const;
 using PSC.UseFul;
 using System;
 using System.Collections.Generic;
@@ -12,25 +10,8 @@ using System.Web.Configuration;
 
 namespace QUADARIO.Security
 {
-    public class NguoiDung : Entity<NguoiDung>
+    public partial class NguoiDung : Entity<NguoiDung>
     {
-        public int? Id { get; set; }
-        public int? DonViId { get; set; }
-        public string TenDangNhap { get; set; }
-        public string MatKhau { get; set; }
-        public string HoVaTenDem { get; set; }
-        public string HocHamHocViVietTat { get; set; }
-        public string SoDT { get; set; }
-        public string Ten { get; set; }
-        public string Email { get; set; }
-        public bool? KhongChoDangNhap { get; set; }
-        public bool? KhongChoDoiMatKhau { get; set; }
-        public bool? DoiMatKhauKhiDangNhapLanDau { get; set; }
-        public bool? MatKhauKhongHetHan { get; set; }
-        public bool? DangNhapLanDau { get; set; }
-        public string Loai { get; set; }
-        public DateTime? NgayDangKy { get; set; }
-        public string TenDayDu { get; set; }
         public NguoiDung()
         {
             UpdatePasss = false;
@@ -275,7 +256,7 @@ namespace QUADARIO.Security
 
                         if (DanhSachNhomQuyenCuaNguoiDung != null)
                         {
-                            var DanhsachDaDeQuyen = NDContext.NguoiDungThuocNhomQuyens.All("NguoiDungId=@0", this.Id);
+                            var DanhsachDaDeQuyen = NDContext.NguoiDungThuocNhomQuyens.All("NguoiDungId=@0", parms: this.Id);
                             foreach (var item1 in DanhsachDaDeQuyen)
                             {
                                 item1.Delete();
@@ -296,7 +277,7 @@ namespace QUADARIO.Security
                         #region DanhSachNhomLamViec
                         if (DanhSachNhomLamViecCuaNguoiDung != null)
                         {
-                            var DanhsachDaDeQuyen = NDContext.NguoiDungThamGiaNhoms.All("NguoiDungId=@0", this.Id);
+                            var DanhsachDaDeQuyen = NDContext.NguoiDungThamGiaNhoms.All("NguoiDungId=@0", parms: this.Id);
                             foreach (var item1 in DanhsachDaDeQuyen)
                             {
                                 item1.Delete();
@@ -319,7 +300,7 @@ namespace QUADARIO.Security
                         {
                             if (DanhSachThongTinNhanVienCuaNguoiDung.Count > 0)
                             {
-                                var DanhsachDaDeQuyen = NDContext.NhanViens.All("NguoiDungId=@0", Id);
+                                var DanhsachDaDeQuyen = NDContext.NhanViens.All("NguoiDungId=@0", parms: Id);
                                 foreach (var item1 in DanhsachDaDeQuyen)
                                 {
                                     item1.Delete();

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using PSC.UseFul;
-using PSC.UseFul.Extended;
-using Luc.Data;
 
 namespace QUADARIO.Security
 {

@@ -1,4 +1,3 @@
-using Luc.Data;
 
 namespace QUADARIO.Security
 {
