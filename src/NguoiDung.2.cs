@@ -37,7 +37,7 @@ namespace QUADARIO.Security
                     join PhongBan dv on dv.Id = nd.DonViId";
                     // pbId and dvId are appended as literal integers, while the keyword goes
                     // through parameter @0; a null id simply omits that filter.
-                    var whereStr = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND Contains ((TenDayDu,Email),@0)" + (pbId != null ? " AND pb.Id =" + pbId.Value.ToString() : "") + (dvId != null ? " AND dv.Id =" + dvId.Value.ToString() : "");
+                    var whereStr = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND Contains ((TenDayDu,nd.Email),@0)" + (pbId != null ? " AND pb.Id =" + pbId.Value.ToString() : "") + (dvId != null ? " AND dv.Id =" + dvId.Value.ToString() : "");
 
 
 
