@@ -123,10 +123,9 @@ namespace QUADARIO.Security
                 var listNhanVien = NDContext.NhanViens.All("PhongBanId = @0", parms: Id);
                 foreach (var item in listNhanVien)
                 {
-                    // The user is looked up by the NhanVien's own Id, and Single may return null;
-                    // with no matching user, setting DaXoa throws and the whole transaction rolls
-                    // back.
-                    var nguoiDung = NDContext.NguoiDungs.Single($"Id = @0", item.Id);
+                    // The staff record's user; Single may return null, and with no matching user,
+                    // setting DaXoa throws and the whole transaction rolls back.
+                    var nguoiDung = NDContext.NguoiDungs.Single($"Id = @0", item.NguoiDungId);
                     nguoiDung.DaXoa = true;
                     unitOfWork.Update(nguoiDung);
                     item.IsDelete = true;

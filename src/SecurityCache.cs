@@ -1147,16 +1147,16 @@ namespace QUADARIO.Security
                         for (int i = 0; i < listnode.Count; i++)
                         {
                             TreeNode<PhongBan> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.PhongBanParentId == node.Data.Id) != null);
+                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
                             if (toList != -1)
                             {
-                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.PhongBanParentId == node.Data.Id);
+                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
                                 ds.AddChild(node.Data);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
                         }
-                        phongbanNguoiDung = listnode.Find(x => x.Data.Id == phongBan.Id);
+                        phongbanNguoiDung = listnode.Find(x => x.Data.Id == phongBan.Id).FindNode(x => x.Data.Id == phongBanRoot.Id);
                     }
                     Add(PhongBanTreeKey, phongbanNguoiDung, DateTime.Now.AddHours(24), CacheItemPriority.Default);
                 }
