@@ -573,6 +573,9 @@ namespace QUADARIO.Security
                 for (int i = 0; i < listnode.Count; i++)
                 {
                     TreeNode<PhongBan> node = listnode[i];
+                    // The root itself stays where it is; it would match itself below.
+                    if (node.Data.Id == phongBan.Id)
+                        continue;
                     // A node attaches either to its group parent (PhongBanTheoNhomParentId), or to
                     // the top root when its PhongBanParentId equals the root's own
                     // PhongBanParentId.
