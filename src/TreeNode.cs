@@ -271,6 +271,7 @@ namespace QUADARIO.Security
             DanhSachMenu.MenuChaId = getMenuCha(Data);
             DanhSachMenu.ThuTu = getThuTu(Data);
             DanhSachMenu.TenIcon = getTenIcon(Data);
+            DanhSachMenu.DanhSachMenuCons = new List<Menu>();
 
             if (IsLeaf == false)
             {
