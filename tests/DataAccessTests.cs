@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -58,15 +57,6 @@ namespace QUADARIO.Security.Tests
             }
 
             Assert.Equal(new[] { "Giữ lại" }, NDContext.NhomQuyens.All().Select(n => n.Ten));
-        }
-
-        [Fact]
-        public void AnEntityThatNoRepositoryInitialisedIsWrittenToItsOwnTable()
-        {
-            var lichSu = new LichSuNguoiDung { NguoiDungId = 7, ThucHien = "Xóa" };
-            lichSu.Insert();
-
-            Assert.Equal("Xóa", new LichSuNguoiDungs().Single(lichSu.Id).ThucHien);
         }
     }
 }

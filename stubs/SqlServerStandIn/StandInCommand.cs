@@ -58,6 +58,13 @@ namespace SqlServerStandIn
             sqlite.Cancel();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                sqlite.Dispose();
+            base.Dispose(disposing);
+        }
+
         private SqliteCommand Prepared()
         {
             sqlite.Connection = ((StandInConnection)DbConnection).Sqlite;
