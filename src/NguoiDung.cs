@@ -307,6 +307,7 @@ namespace QUADARIO.Security
                                 }
                                 foreach (var item in DanhSachThongTinNhanVienCuaNguoiDung)
                                 {
+                                    item.NguoiDungId = this.Id;
                                     item.ThuocDonViId = this.DonViId;
                                     unitOfWork.Insert(item);
                                 }

@@ -225,7 +225,7 @@ namespace QUADARIO.Security
             get
             {
                 // The dictionary is keyed by user email. Two users with the same email keep only
-                // the last one written, and a null email throws ArgumentNullException.
+                // the last one written, and users without an email are left out.
                 var res = cache[PhongBanTheoNguoiDungKey] as Dictionary<string, IEnumerable<PhongBan>>;
                 if (res == null)
                 {
@@ -237,7 +237,8 @@ namespace QUADARIO.Security
                         {
                             // This runs one query per user, so building the map costs one round
                             // trip for each user.
-                            res[user.Email] = NDContext.PhongBans.LayDanhSachPhongBanTheoNguoiDung(user.Id);
+                            if (!user.Email.IsNullOrEmpty())
+                                res[user.Email] = NDContext.PhongBans.LayDanhSachPhongBanTheoNguoiDung(user.Id);
                         }
                         Add(PhongBanTheoNguoiDungKey, res, DateTime.Now.AddHours(24), CacheItemPriority.Default);
                     }
@@ -315,7 +316,7 @@ namespace QUADARIO.Security
                         if (toList != -1)
                         {
                             TreeNode<Menu> ds = listMenus[toList].FindNode(n => n.Data.Id == node.Data.MenuChaId);
-                            ds.AddChild(node.Data);
+                            ds.AddChild(node);
                             // Once a node is attached under its parent it leaves the top-level
                             // list. The index is stepped back so the element that shifts into slot
                             // i is not skipped. Nodes whose parent is not found stay top-level,
@@ -358,7 +359,7 @@ namespace QUADARIO.Security
                             // An is set when the user has permission or when it was already true.
                             // An.Value throws if An is null.
                             node.Data.An = coPhanQuyen || node.Data.An.Value;
-                            ds.AddChild(node.Data);
+                            ds.AddChild(node);
                             listMenus.RemoveAt(i);
                             i--;
                         }
@@ -390,7 +391,7 @@ namespace QUADARIO.Security
                     if (toList != -1)
                     {
                         TreeNode<PhanMem> ds = listMenu[toList].FindNode(n => n.Data.Id == node.Data.ParentId);
-                        ds.AddChild(node.Data);
+                        ds.AddChild(node);
                         listMenu.RemoveAt(i);
                         i--;
                     }
@@ -450,7 +451,7 @@ namespace QUADARIO.Security
                                 // from the top-level list either way.
                                 if (ds.FindNode(x => x.Data.Id == node.Data.Id) == null)
                                 {
-                                    ds.AddChild(node.Data);
+                                    ds.AddChild(node);
                                 }
                                 listnode.RemoveAt(i);
                                 i--;
@@ -488,7 +489,7 @@ namespace QUADARIO.Security
                             if (toList != -1)
                             {
                                 TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node.Data);
+                                ds.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
@@ -521,7 +522,7 @@ namespace QUADARIO.Security
                     if (toList != -1)
                     {
                         TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                        ds.AddChild(node.Data);
+                        ds.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -552,7 +553,7 @@ namespace QUADARIO.Security
                     if (toList != -1)
                     {
                         TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                        ds.AddChild(node.Data);
+                        ds.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -584,7 +585,7 @@ namespace QUADARIO.Security
                     {
                         TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanTheoNhomParentId
                         || (n.Data.Id == phongBan.Id && n.Data.PhongBanParentId == node.Data.PhongBanParentId));
-                        ds.AddChild(node.Data);
+                        ds.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -988,11 +989,11 @@ namespace QUADARIO.Security
 	                    WHERE nv.PhongBanId = @0 and ISNULL(nd.KhongChoDangNhap,0)<>1 and nd.DonViId=@1
                         ORDER BY nd.Ten";
             var dsnvquery = NDContext.Query(dsnv, phongbanParentId, donViId).ToList();
-            // When a list of ids is given, it narrows the children to those whose id text occurs
-            // in that string.
+            // When a list of ids is given, it narrows the children to those whose id is in that
+            // comma-separated list.
             if (!String.IsNullOrEmpty(phongbanIds))
             {
-                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && phongbanIds.Contains(t.Data.Id.ToString()));
+                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && phongbanIds.Split(',').Select(x => x.Trim()).Contains(t.Data.Id.ToString()));
             }
             string str = "";
             foreach (var c in ds)
@@ -1032,9 +1033,9 @@ namespace QUADARIO.Security
 
             if (dsPhongBanCoNguoi != null)
             {
-                // Children are kept only when their id text occurs in the comma-joined list of
-                // staff departments.
-                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && dsPhongBanCoNguoi.CommaSeparateString(x => x.PhongBanId).Contains(t.Data.Id.ToString()));
+                // Children are kept only when their id is in the comma-joined list of staff
+                // departments.
+                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && dsPhongBanCoNguoi.CommaSeparateString(x => x.PhongBanId).Split(',').Select(x => x.Trim()).Contains(t.Data.Id.ToString()));
             }
             // A leading "Tất cả" item with an empty id toggles all departments through
             // _checkBoxAllPhongBanClick.
@@ -1068,13 +1069,13 @@ namespace QUADARIO.Security
 
             if (dsPhongBanCoNguoi != null)
             {
-                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && dsPhongBanCoNguoi.CommaSeparateString(x => x.PhongBanId).Contains(t.Data.Id.ToString()));
+                ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && dsPhongBanCoNguoi.CommaSeparateString(x => x.PhongBanId).Split(',').Select(x => x.Trim()).Contains(t.Data.Id.ToString()));
             }
             // When ids are given, the list is taken instead from the tree of departments that have
             // staff and is filtered by those ids. This replaces the staff filter above.
             if (!String.IsNullOrEmpty(phongbanIds))
             {
-                ds = PhongBanTreeNotGetUser.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && phongbanIds.Contains(t.Data.Id.ToString()));
+                ds = PhongBanTreeNotGetUser.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.Loai != "donvi" && (!t.Data.IsNotUse.HasValue || !t.Data.IsNotUse.Value) && phongbanIds.Split(',').Select(x => x.Trim()).Contains(t.Data.Id.ToString()));
             }
             string str = "";
             foreach (var c in ds)
@@ -1117,7 +1118,7 @@ namespace QUADARIO.Security
                             if (toList != -1)
                             {
                                 TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node.Data);
+                                ds.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
@@ -1131,39 +1132,12 @@ namespace QUADARIO.Security
 
         public static TreeNode<PhongBan> DonViTreeCuaMotNguoi(int? nguoiDungId)
         {
-            // This shares PhongBanTreeKey with PhongBanTree and DonViPhongBanTree. Whichever of
-            // them runs first fills the key for the rest, regardless of nguoiDungId.
-            var phongbanNguoiDung = cache[PhongBanTreeKey] as TreeNode<PhongBan>;
-            if (phongbanNguoiDung == null)
-                lock (locker)
-                {
-                    var phongBan = NDContext.PhongBans.Single(@"PhongBanParentId is null");
-                    phongbanNguoiDung = new TreeNode<PhongBan>(phongBan);
-                    List<PhongBan> nodes = NDContext.PhongBans.All(orderBy: "[PhongBanParentId], [ThuTu]").ToList();
-                    // The first department returned for the user becomes the base. When the user
-                    // has none, a node with null data is created and cached.
-                    var phongBanRoot = NDContext.PhongBans.LayDanhSachPhongBanTheoNguoiDung(nguoiDungId).FirstOrDefault();
-                    phongbanNguoiDung = new TreeNode<PhongBan>(phongBanRoot);
-                    if (phongBanRoot != null)
-                    {
-                        var listnode = nodes.Select(x => new TreeNode<PhongBan>(x)).ToList();
-                        for (int i = 0; i < listnode.Count; i++)
-                        {
-                            TreeNode<PhongBan> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                            if (toList != -1)
-                            {
-                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node.Data);
-                                listnode.RemoveAt(i);
-                                i--;
-                            }
-                        }
-                        phongbanNguoiDung = listnode.Find(x => x.Data.Id == phongBan.Id).FindNode(x => x.Data.Id == phongBanRoot.Id);
-                    }
-                    Add(PhongBanTreeKey, phongbanNguoiDung, DateTime.Now.AddHours(24), CacheItemPriority.Default);
-                }
-            return phongbanNguoiDung;
+            // The first department returned for the user is looked up in the whole department
+            // tree. When the user has none, a node with null data is returned.
+            var phongBanRoot = NDContext.PhongBans.LayDanhSachPhongBanTheoNguoiDung(nguoiDungId).FirstOrDefault();
+            if (phongBanRoot == null)
+                return new TreeNode<PhongBan>(phongBanRoot);
+            return PhongBanTree.FindNode(x => x.Data.Id == phongBanRoot.Id);
         }
         public static TreeNode<PhongBan> PhongBanTreeCapTiepNhan
         {
@@ -1187,7 +1161,7 @@ namespace QUADARIO.Security
                             if (toList != -1)
                             {
                                 TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node.Data);
+                                ds.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }

@@ -46,6 +46,19 @@ namespace QUADARIO.Security
         }
 
         /// <summary>
+        /// Attaches a built node with what already hangs under it: it and its Elements are
+        /// registered here and in every ancestor, as AddChild(T) does for one node.
+        /// </summary>
+        public TreeNode<T> AddChild(TreeNode<T> childNode)
+        {
+            childNode.Parent = this;
+            this.Children.Add(childNode);
+            foreach (var node in childNode.Elements)
+                RegisterChildForSearch(node);
+            return childNode;
+        }
+
+        /// <summary>
         /// Holds this node plus every descendant added through AddChild below it, in insertion
         /// order. Assigning Children directly does not update it.
         /// </summary>

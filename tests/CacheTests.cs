@@ -16,6 +16,10 @@ namespace QUADARIO.Security.Tests
             {
                 DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { PhongBanId = vanPhong.Id } },
             }.Insert();
+            new NguoiDung(null, "Bình", "Trần", null, null, "x")
+            {
+                DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { PhongBanId = vanPhong.Id } },
+            }.Insert();
             new DonViHanhChinh { Ten = "Xã", ThuTu = 2 }.Insert();
             new DonViHanhChinh { Ten = "Huyện", ThuTu = 1 }.Insert();
 
@@ -24,7 +28,8 @@ namespace QUADARIO.Security.Tests
             Assert.Equal(new[] { "Trung tâm", "Tỉnh", "Huyện", "Cấp Huyện", "Cấp Xã" }, SecurityCache.CapTiepNhan.Select(p => p.Ten));
             Assert.Equal(new int?[] { 5, 1, 2, 3, 4 }, SecurityCache.CapTiepNhan.Select(p => p.CapTiepNhan));
             Assert.Equal(new[] { "Văn phòng" }, SecurityCache.ListPhongBans.Select(p => p.Ten));
-            Assert.Equal(new[] { vanPhong.Id }, SecurityCache.NhanViens.Select(n => n.PhongBanId));
+            Assert.Equal(new[] { vanPhong.Id, vanPhong.Id }, SecurityCache.NhanViens.Select(n => n.PhongBanId));
+            Assert.Equal(new[] { "an@so.gov.vn" }, SecurityCache.LayDanhSachPhongBanTheoNguoiDung.Keys);
             Assert.Equal(new[] { "Văn phòng" }, SecurityCache.LayDanhSachPhongBanTheoNguoiDung["an@so.gov.vn"].Select(p => p.Ten));
             Assert.Equal(new[] { "Huyện", "Xã" }, SecurityCache.DonViHanhChinhs.Select(d => d.Ten));
         }

@@ -106,7 +106,7 @@ namespace QUADARIO.Security.Tests
 
             nguoiDung.DanhSachNhomQuyenCuaNguoiDung = new List<NhomQuyen> { moi };
             nguoiDung.DanhSachNhomLamViecCuaNguoiDung = new List<NhomLamViec>();
-            nguoiDung.DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { NguoiDungId = id, PhongBanId = 2 } };
+            nguoiDung.DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { PhongBanId = 2 } };
             nguoiDung.Update();
 
             var saved = NDContext.NguoiDungs.Single(id);

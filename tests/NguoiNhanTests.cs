@@ -142,6 +142,12 @@ namespace QUADARIO.Security.Tests
         }
 
         [Fact]
+        public void APhraseWithMoreWordsThanANameMatchesOnlyTheLongerNames()
+        {
+            Assert.Equal(new[] { "donvi:Trung tâm Tổ chức An toàn" }, Ten(NguoiDung.LayDanhSachNguoiNhan(keyword: "Trung tâm Tổ chức An toàn", type: "pb", pbId: null)));
+        }
+
+        [Fact]
         public void ADepartmentSearchUnderAUnitFallsBackToTheUnitOnlyInTheListForm()
         {
             Assert.Equal(new[] { "phongban:Phòng Tổ chức", "donvi:Trung tâm Tổ chức An toàn" }, Ten(NguoiDung.LayDanhSachNguoiNhan(keyword: "tổ chức", type: "pb", pbId: null, dvId: so.Id)));

@@ -70,9 +70,39 @@ namespace QUADARIO.Security.Tests
         [Fact]
         public void TheTreeOfAUserStartsAtTheUsersDepartment()
         {
+            const string caCay = "So(Phong A(To C),Phong B,Chi cuc D(Tram E),Phong H)";
+            Assert.Equal(caCay, Cay(SecurityCache.DonViTreeCuaMotNguoi(v)));
             Assert.Equal("Phong A(To C)", Cay(SecurityCache.DonViTreeCuaMotNguoi(u)));
-            SecurityCache.Clear();
+            Assert.Equal(caCay, Cay(SecurityCache.PhongBanTree));
             Assert.Null(SecurityCache.DonViTreeCuaMotNguoi(u + v).Data);
+            Assert.Equal(caCay, Cay(SecurityCache.DonViPhongBanTree));
+        }
+
+        [Fact]
+        public void ADepartmentMovedUnderANewerOneTakesItsSubtreeAlong()
+        {
+            var k = PhongBanMoi("Phong K", "phongban", so.Id, 6);
+            a.PhongBanParentId = k.Id;
+            a.Update();
+
+            const string cay = "So(Phong B,Chi cuc D(Tram E),Phong H,Phong K(Phong A(To C)))";
+            Assert.Equal(cay, Cay(SecurityCache.PhongBanTree));
+            Assert.Equal(cay, Cay(SecurityCache.PhongBanTree_V1));
+            Assert.Equal(new[] { "To C" }, Ten(SecurityCache.PhongBanTreeRenderByParent(a.Id, "cap")));
+            Assert.Equal(new[] { k.Id, a.Id, c.Id }, SecurityCache.PhongBanTree_V1.FindNode(n => n.Data.Id == k.Id).GetListDelete(p => p.Id).Select(p => p.Id));
+        }
+
+        [Fact]
+        public void TheStaffAndIdFiltersCompareWholeIds()
+        {
+            var k = PhongBanMoi("Phong K", "phongban", so.Id, 6);
+            var l = k.Id * 10 + 1;
+            new NDDb().Execute("SET IDENTITY_INSERT [PhongBan] ON; INSERT INTO [PhongBan] ([Id], [Ten], [Loai], [PhongBanParentId], [ThuTu]) VALUES (@0, @1, @2, @3, @4); SET IDENTITY_INSERT [PhongBan] OFF;", l, "Phong L", "phongban", so.Id, 7);
+            NguoiDungMoi("l@so.vn", "L", NDContext.PhongBans.Single(l));
+
+            Assert.Equal(new[] { "Phong A", "Phong L" }, Ten(SecurityCache.PhongBanTreeRenderByParentDonViALTEZA(so.Id, null, so.Id)));
+            Assert.Equal(new[] { "Phong A" }, Ten(SecurityCache.PhongBanTreeRenderByParentDonViALTEZA(so.Id, "9" + l + ", " + a.Id, null, so.Id)));
+            Assert.Equal(new[] { "Phong H", "Nguyen V" }, Ten(SecurityCache.PhongBanTreeAndUserRenderByParentDonViALTEZA(so.Id, "9" + l + ", " + h.Id, c.Id, so.Id)));
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace SqlServerStandIn
         {
             var phrase = Words(args[args.Length - 1]);
             return phrase.Length > 0 && args.Take(args.Length - 1).Select(Words).Any(words =>
-                Enumerable.Range(0, words.Length - phrase.Length + 1).Any(start => words.Skip(start).Take(phrase.Length).SequenceEqual(phrase))) ? 1 : 0;
+                Enumerable.Range(0, Math.Max(0, words.Length - phrase.Length + 1)).Any(start => words.Skip(start).Take(phrase.Length).SequenceEqual(phrase))) ? 1 : 0;
         }
 
         /// <summary>
