@@ -38,21 +38,18 @@ namespace QUADARIO.Security
 
         public TreeNode<T> AddChild(T child)
         {
-            TreeNode<T> childNode = new TreeNode<T>(child) { Parent = this };
-            this.Children.Add(childNode);
-            // Parent must be set before registering, because registration walks up through Parent.
-            RegisterChildForSearch(childNode);
-            return childNode;
+            return AddChild(new TreeNode<T>(child));
         }
 
         /// <summary>
         /// Attaches a built node with what already hangs under it: it and its Elements are
-        /// registered here and in every ancestor, as AddChild(T) does for one node.
+        /// registered here and in every ancestor.
         /// </summary>
         public TreeNode<T> AddChild(TreeNode<T> childNode)
         {
             childNode.Parent = this;
             this.Children.Add(childNode);
+            // Parent must be set before registering, because registration walks up through Parent.
             foreach (var node in childNode.Elements)
                 RegisterChildForSearch(node);
             return childNode;
