@@ -15,8 +15,8 @@ namespace QUADARIO.Security
         public static IEnumerable<ChucVu> LayDanhSachChucVuNguoiDung(int? nguoiDungId)
         {
             IEnumerable<NhanVien> dsnhanvien = NDContext.NhanViens.All("NguoiDungId=@0",null,0, nguoiDungId);
-            // Ids are joined into the SQL text; with no employee records the list is empty and the
-            // In clause has nothing inside.
+            // Ids are joined into the SQL text; with no employee records CommaSeparate gives '',
+            // and the In clause matches no row.
             string dschucvu = dsnhanvien.CommaSeparate(t => t.ChucVuId);
             IEnumerable<ChucVu> dsChucVu = NDContext.ChucVus.All("Id In (" + dschucvu + ")", null, 0, new object[] { });
             return dsChucVu;

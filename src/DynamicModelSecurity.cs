@@ -82,13 +82,13 @@ namespace QUADARIO.Security
     {
         /// <summary>
         /// Loads the unit and also fills its direct children, meaning the units whose ChaId equals
-        /// id.
+        /// id; null when no unit has that id.
         /// </summary>
         public override DonViHanhChinh Single(int? id)
         {
             var donViHanhChinh = base.Single(id);
-            // If base.Single finds nothing, this line throws a NullReferenceException instead of
-            // returning null.
+            if (donViHanhChinh == null)
+                return null;
             donViHanhChinh.DanhSachDonViHanhChinh = NDContext.DonViHanhChinhs.All("ChaId=@0", parms: id).ToList();
             return donViHanhChinh;
         }
@@ -643,8 +643,8 @@ namespace QUADARIO.Security
     #endregion
 
     /// <summary>
-    /// Wrapper around TransactionScope; Dispose calls Complete, so leaving a using block commits
-    /// even after an exception.
+    /// Wrapper around TransactionScope; Complete commits it, and leaving a using block without
+    /// Complete rolls it back.
     /// </summary>
     public class UnitOfWorkDistributed : IDisposable
     {
@@ -663,15 +663,19 @@ namespace QUADARIO.Security
             if (this.scope != null)
             {
                 scope.Complete();
+                scope.Dispose();
             }
-            // Setting it to null makes a second Complete, including the one from Dispose, do
-            // nothing.
+            // Setting it to null makes a second Complete, and the Dispose after it, do nothing.
             this.scope = null;
         }
 
         public virtual void Dispose()
         {
-            this.Complete();
+            if (this.scope != null)
+            {
+                scope.Dispose();
+            }
+            this.scope = null;
         }
     }
 }

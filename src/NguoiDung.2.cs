@@ -26,9 +26,9 @@ namespace QUADARIO.Security
             {
                 // Wrapping the keyword in double quotes makes SQL Server full-text CONTAINS treat
                 // it as one phrase, so "Nguyen Van" must match that word sequence rather than
-                // being parsed as separate terms or operators. A keyword that itself contains a
-                // double quote changes how the phrase is parsed.
-                keyword = "\"" + keyword + "\"";
+                // being parsed as separate terms or operators. A double quote inside the keyword
+                // is doubled, so it stays within the phrase.
+                keyword = "\"" + keyword.Replace("\"", "\"\"") + "\"";
                 if (type == "nd")
                 {
                     var query = @"select top 10 nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd

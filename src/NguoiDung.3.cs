@@ -37,8 +37,9 @@ namespace QUADARIO.Security
             {
                 // Wrapping the keyword in double quotes makes CONTAINS treat it as one phrase, so
                 // spaces and words like AND or OR in user input are not parsed as full-text
-                // operators. Example: nguyen van becomes "nguyen van".
-                keyword = string.Format("\"{0}\"", keyword);
+                // operators. Example: nguyen van becomes "nguyen van". A double quote inside the
+                // keyword is doubled, so it stays within the phrase.
+                keyword = string.Format("\"{0}\"", keyword.Replace("\"", "\"\""));
                 if (type == "nd")
                 {
                     var sqlPhongBan = @"select top 10 nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd

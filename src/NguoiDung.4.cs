@@ -35,8 +35,9 @@ namespace QUADARIO.Security
             {
                 // Wrapping the keyword in double quotes makes CONTAINS treat it as one phrase, so
                 // "Nguyen Van" matches that exact word sequence rather than being parsed as
-                // separate search terms.
-                keyword = string.Format(@"""{0}""", keyword);
+                // separate search terms. A double quote inside the keyword is doubled, so it stays
+                // within the phrase.
+                keyword = string.Format(@"""{0}""", keyword.Replace("\"", "\"\""));
                 // CONTAINS requires a full-text index covering TenDayDu and nd.Email on the
                 // queried table; @1 is the quoted keyword passed as the third Query argument.
                 nd += " AND Contains((TenDayDu, nd.Email),@1)";

@@ -22,8 +22,9 @@ namespace QUADARIO.Security
                 // Used as @1 in the LIKE clauses. For example, keyword 123 gives %123% and matches
                 // any value containing 123.
                 string key = "%" + keyword + "%";
-                // The double quotes make Contains treat the keyword as one phrase.
-                string fulllText = "\"" + keyword + "\"";
+                // The double quotes make Contains treat the keyword as one phrase; a double quote
+                // inside the keyword is doubled, so it stays within the phrase.
+                string fulllText = "\"" + keyword.Replace("\"", "\"\"") + "\"";
                 string col = "select * from NguoiDung";
                 string where = " Loai = 'khachhang'";
                 if(type == "cn")

@@ -73,7 +73,7 @@ namespace QUADARIO.Security
             this.MatKhau = PwDefault;
 
 
-            if (!this.Email.IsNullOrEmpty())
+            if (!this.Email.IsNullOrEmpty() && this.Email.Contains("@"))
             {
                 this.TenDangNhap = this.Email.Substring(0, this.Email.IndexOf("@"));
             }
@@ -197,6 +197,7 @@ namespace QUADARIO.Security
                     #endregion
 
                     unitOfWork.Complete();//transaction kết thúc ở đây
+                    SecurityCache.Clear("NhanVienKey");
                     return this.Id.Value;
                 }
                 catch (BusinessLayerException ex)
@@ -248,6 +249,8 @@ namespace QUADARIO.Security
                         {
                             if (MatKhauCu.AsEncodeMD5() == this.MatKhau)
                                 this.MatKhau = this.MatKhauMoi.AsEncodeMD5();
+                            else
+                                throw new BusinessLayerException("MatKhauCu", "Mật khẩu cũ không đúng.");
                         }
 
 
@@ -317,6 +320,7 @@ namespace QUADARIO.Security
                     }
 
                     unitOfWork.Complete(); //transaction kết thúc ở đây
+                    SecurityCache.Clear("NhanVienKey");
                 }
                 catch (BusinessLayerException ex)
                 {

@@ -22,7 +22,9 @@ namespace QUADARIO.Security
 
         public override int Insert()
         {
-            return base.Insert();
+            var id = base.Insert();
+            SecurityCache.Clear("NhanVienKey");
+            return id;
         }
 
         public override void Update()

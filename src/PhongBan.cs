@@ -34,8 +34,8 @@ namespace QUADARIO.Security
         public static IEnumerable<PhongBan> LayDanhSachPhongBanNguoiDung(int? nguoiDungId)
         {
             var ds_nhanvien = NDContext.NhanViens.All("NguoiDungId = @0", parms: nguoiDungId);
-            // The ids are spliced into the IN list as text; if the user has no NhanVien rows the
-            // list is empty and the IN clause has nothing inside it.
+            // The ids are spliced into the IN list as text; if the user has no NhanVien rows
+            // CommaSeparate gives '', and the IN clause matches no row.
             string danhsachPhongBanId = ds_nhanvien.CommaSeparate(t => t.PhongBanId);
             var DanhSachPhongBan = NDContext.PhongBans.All("Id In (" + danhsachPhongBanId + ")");
             return DanhSachPhongBan;

@@ -678,11 +678,11 @@ namespace QUADARIO.Security
                     if (c.Data.Id == 1)
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label>
-                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + WebUtility.HtmlEncode(c.Data.Ten) + @"' />";
+                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + c.Data.Id + @"' />";
                     }
                     else
                     {
-                        str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + " <a ng-click = _aClickThemDonVi(" + c.Data.Id + ",'" + c.Data.Loai + "') > " + themDV + " </a> | <a ng-click = _aClickSuaDonVi(" + c.Data.Id + ",'" + c.Data.Loai + "') > " + suaDV + " </a> | <a ng-click = '_aClickXoaDonVi(" + c.Data.Id + ")' > " + xoaDV + " </a> |<a ui-sref='app.quanlynhanvien({ phongBanId: " + c.Data.Id + "})' target='_blank'>" + xemND + "</a></label><input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                        str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + " <a ng-click = _aClickThemDonVi(" + c.Data.Id + ",'" + c.Data.Loai + "') > " + themDV + " </a> | <a ng-click = _aClickSuaDonVi(" + c.Data.Id + ",'" + c.Data.Loai + "') > " + suaDV + " </a> | <a ng-click = '_aClickXoaDonVi(" + c.Data.Id + ")' > " + xoaDV + " </a> |<a ui-sref='app.quanlynhanvien({ phongBanId: " + c.Data.Id + "})' target='_blank'>" + xemND + "</a></label><input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
                     }
                     // Each branch node gets an empty list with its id as the element id. The front
                     // end fills it with the children when _lblClickExpand is clicked.
@@ -718,13 +718,13 @@ namespace QUADARIO.Security
                     if (c.Data.Id == 1)
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label>
-                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + WebUtility.HtmlEncode(c.Data.Ten) + @"' />";
+                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + c.Data.Id + @"' />";
                     }
                     else
                     {
                         // The "Xem hồ sơ" link appears only for units that have a CapTiepNhan
                         // level.
-                        str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + (c.Data.CapTiepNhan == null ? "" : " | <a ng-click = _aClickXemHoSo(" + c.Data.Id + ") > Xem hồ sơ </a> ") + "</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                        str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + (c.Data.CapTiepNhan == null ? "" : " | <a ng-click = _aClickXemHoSo(" + c.Data.Id + ") > Xem hồ sơ </a> ") + "</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
                     }
                     str += @"<ol id='" + c.Data.Id + "'>";
                     str += "</ol>";
@@ -762,12 +762,12 @@ namespace QUADARIO.Security
                     if (c.Data.Id == 1)
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label>
-                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + WebUtility.HtmlEncode(c.Data.Ten) + @"' />";
+                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + c.Data.Id + @"' />";
                     }
                     else
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + " | <a ng-click = _aClickXemKhachHang(" + c.Data.Id + ")>Xem chi tiết </a></label>" +
-                   "<input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                   "<input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
                     }
                     str += @"<ol id='" + c.Data.Id + "'>";
                     str += "</ol>";
@@ -808,12 +808,12 @@ namespace QUADARIO.Security
                     if (c.Data.Id == 1)
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label>
-                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + WebUtility.HtmlEncode(c.Data.Ten) + @"' />";
+                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + c.Data.Id + @"' />";
                     }
                     else
                     {
                         str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + c.Data.ThuTu + "." + HtmlTen(c.Data.Ten) + " | <a ng-click = _aClickXemHoSo(" + c.Data.Id + ")>Xem hồ sơ </a></label>" +
-                   "<input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                   "<input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
                     }
                     str += @"<ol id='" + c.Data.Id + "'>";
                     str += "</ol>";
@@ -844,11 +844,11 @@ namespace QUADARIO.Security
                         if (c.Data.Id == 1)
                         {
                             str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label>
-                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + WebUtility.HtmlEncode(c.Data.Ten) + @"' />";
+                 <input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' checked='checked' id='subfolder" + c.Data.Id + @"' />";
                         }
                         else
                         {
-                            str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                            str = str + @"<label for= 'subfolder" + c.Data.Id + @"'>" + HtmlTen(c.Data.Ten) + @"</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
                         }
                         str += @"<ol id='" + c.Data.Id + "'>";
                         str += "</ol>";
@@ -857,7 +857,7 @@ namespace QUADARIO.Security
                     else
                     {
                         str += "<li class='file'>";
-                        str = str + @"<label>" + HtmlTen(c.Data.Ten) + "</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")'' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
+                        str = str + @"<label>" + HtmlTen(c.Data.Ten) + "</label><input ng-click='_lblClickExpand(" + c.Data.Id + ")' type = 'checkbox' id='subfolder" + c.Data.Id + "' />";
 
                         str += "</li>";
                     }

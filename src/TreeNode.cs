@@ -129,7 +129,7 @@ namespace QUADARIO.Security
                 else
                 {
                     s += "<label for= 'subfolder" + getId(Data) + "'>" + getThuTu(Data) + "." + HttpUtility.HtmlEncode(getName(Data)) + " <a ng-click = _aClickThemDonVi(" + getId(Data) + ",'" + getLoai(Data) + "') > " + themmoi + " </a> | <a ng-click = _aClickSuaDonVi(" + getId(Data) + ",'" + getLoai(Data) + "') > " + sua + " </a> | <a ng-click = '_aClickXoaDonVi(" + getId(Data) + ")' > " + xoa + " </a> |" +
-                        "<a ui-sref='app.quanlynhanvien({ phongBanId: " + getId(Data) + "})'>" + xemnguoidung + " </a></label>" + "<input ng-click='_lblClickExpand(" + getId(Data) + ")'' type = 'checkbox' id='subfolder" + getId(Data) + "' />";
+                        "<a ui-sref='app.quanlynhanvien({ phongBanId: " + getId(Data) + "})'>" + xemnguoidung + " </a></label>" + "<input ng-click='_lblClickExpand(" + getId(Data) + ")' type = 'checkbox' id='subfolder" + getId(Data) + "' />";
                 }
                 // The ol id is the node id, so the client can locate this list by the node's id.
                 s += "<ol id='" + getId(Data) + "'>";
@@ -164,7 +164,7 @@ namespace QUADARIO.Security
                 }
                 else
                 {
-                    s += "<label for= 'subfolder" + getId(Data) + "'>" + getThuTu(Data) + "." + HttpUtility.HtmlEncode(getName(Data)) +  "</label>" + "<input ng-click='_lblClickExpand(" + getId(Data) + ")'' type = 'checkbox' id='subfolder" + getId(Data) + "' />";
+                    s += "<label for= 'subfolder" + getId(Data) + "'>" + getThuTu(Data) + "." + HttpUtility.HtmlEncode(getName(Data)) +  "</label>" + "<input ng-click='_lblClickExpand(" + getId(Data) + ")' type = 'checkbox' id='subfolder" + getId(Data) + "' />";
                 }
                 s += "<ol id='" + getId(Data) + "'>";
 

@@ -52,6 +52,21 @@ namespace QUADARIO.Security.Tests
 
             new PhongBan { Ten = "Phòng D" }.Insert();
             Assert.Equal(4, SecurityCache.PhongBans.Count);
+
+            Assert.Empty(SecurityCache.NhanViens);
+            new NhanVien { PhongBanId = 1 }.Insert();
+            Assert.Single(SecurityCache.NhanViens);
+            var nguoiDung = new NguoiDung("an@so.gov.vn", "An", "Lê", null, null, "x")
+            {
+                DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { PhongBanId = 1 } },
+            };
+            nguoiDung.Insert();
+            Assert.Equal(2, SecurityCache.NhanViens.Count());
+            var binh = new NguoiDung("binh@so.gov.vn", "Bình", "Trần", null, null, "x");
+            binh.Insert();
+            binh.DanhSachThongTinNhanVienCuaNguoiDung = new List<NhanVien> { new NhanVien { PhongBanId = 1 } };
+            binh.Update();
+            Assert.Equal(3, SecurityCache.NhanViens.Count());
         }
     }
 }

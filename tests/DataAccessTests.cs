@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Transactions;
 using Xunit;
 
 namespace QUADARIO.Security.Tests
@@ -57,6 +60,51 @@ namespace QUADARIO.Security.Tests
             }
 
             Assert.Equal(new[] { "Giữ lại" }, NDContext.NhomQuyens.All().Select(n => n.Ten));
+        }
+
+        private class TrongPhamVi : UnitOfWorkDistributed
+        {
+            public static readonly List<TransactionScope> DaMo = new List<TransactionScope>();
+
+            public TrongPhamVi()
+            {
+                scope = new TransactionScope();
+                DaMo.Add(scope);
+            }
+        }
+
+        [Fact]
+        public void ADistributedUnitOfWorkCommitsOnlyWhenCompletedAndEndsItsScope()
+        {
+            var ketQua = new List<TransactionStatus>();
+            try
+            {
+                using (var unitOfWork = new TrongPhamVi())
+                {
+                    Transaction.Current.TransactionCompleted += (s, e) => ketQua.Add(e.Transaction.TransactionInformation.Status);
+                    unitOfWork.Complete();
+                }
+                try
+                {
+                    using (new TrongPhamVi())
+                    {
+                        Transaction.Current.TransactionCompleted += (s, e) => ketQua.Add(e.Transaction.TransactionInformation.Status);
+                        throw new InvalidOperationException();
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                }
+                Assert.Null(Transaction.Current);
+            }
+            finally
+            {
+                // A scope left open on this thread would hang the tests that run on it after this one.
+                TrongPhamVi.DaMo.Reverse();
+                TrongPhamVi.DaMo.ForEach(s => s.Dispose());
+            }
+
+            Assert.Equal(new[] { TransactionStatus.Committed, TransactionStatus.Aborted }, ketQua.ToArray());
         }
     }
 }

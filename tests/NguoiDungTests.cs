@@ -81,7 +81,7 @@ namespace QUADARIO.Security.Tests
             nguoiDung.UpdatePasss = true;
             nguoiDung.MatKhauCu = "sai";
             nguoiDung.MatKhauMoi = "khac";
-            nguoiDung.Update();
+            Assert.Throws<BusinessLayerException>(() => nguoiDung.Update());
             Assert.Equal("Abc@123".AsEncodeMD5(), NDContext.NguoiDungs.Single(id).MatKhau);
 
             nguoiDung.MatKhauCu = "Abc@123";

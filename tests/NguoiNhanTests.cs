@@ -63,6 +63,7 @@ namespace QUADARIO.Security.Tests
         {
             var theoPhong = NguoiDung.LayDanhSachNguoiNhan(keyword: "văn an", type: "nd", pbId: toChuc.Id).Single();
             var theoDanhSach = NguoiDung.LayDanhSachNguoiNhan(keyword: "Văn An", type: "nd", pbIds: toChuc.Id + "," + hanhChinh.Id).Single();
+            Assert.Equal(an, NguoiDung.LayDanhSachNguoiNhan(keyword: "văn \"an", type: "nd", pbId: toChuc.Id).Single().NguoiDungId);
 
             foreach (var nguoi in new[] { theoPhong, theoDanhSach })
             {

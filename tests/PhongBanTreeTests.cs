@@ -113,7 +113,7 @@ namespace QUADARIO.Security.Tests
             Assert.StartsWith("<li><label for= 'subfolder" + a.Id + "'>1.Phong A <a ng-click = _aClickThemDonVi(" + a.Id + ",'phongban') > Thêm </a> | <a ng-click = _aClickSuaDonVi(" + a.Id + ",'phongban') > Sửa </a> | <a ng-click = '_aClickXoaDonVi(" + a.Id + ")' > Xóa </a> |<a ui-sref='app.quanlynhanvien({ phongBanId: " + a.Id + "})'>Xem người dùng </a></label>",
                 SecurityCache.PhongBanTreeRendered(a.Id));
             Assert.StartsWith("<li><label for= 'subfolder" + g.Id + "'>4.Nhom G <a", SecurityCache.PhongBanTreeRendered(g.Id, "nhom"));
-            Assert.Equal("<li><label for= 'subfolder" + d.Id + "'>3.Chi cuc D</label><input ng-click='_lblClickExpand(" + d.Id + ")'' type = 'checkbox' id='subfolder" + d.Id + "' /><ol id='" + d.Id + "'></ol></li>",
+            Assert.Equal("<li><label for= 'subfolder" + d.Id + "'>3.Chi cuc D</label><input ng-click='_lblClickExpand(" + d.Id + ")' type = 'checkbox' id='subfolder" + d.Id + "' /><ol id='" + d.Id + "'></ol></li>",
                 SecurityCache.PhongBanCapTiepNhanTreeRendered(d.Id));
 
             Assert.Equal(new[] { "Phong A", "Phong B", "Chi cuc D", "Phong H" }, Ten(SecurityCache.PhongBanTreeRenderByParent(null, "cap")));
@@ -148,7 +148,7 @@ namespace QUADARIO.Security.Tests
             var nodeA = cay.FindNode(n => n.Data.Id == a.Id);
 
             Assert.Equal("<li class='dd-item' data-id='" + a.Id + "'><div class='dd-handle'>Phong A</div><ol class='dd-list'><li class='dd-item' data-id='" + c.Id + "'><div class='dd-handle'>To C</div></li></ol></li>", nodeA.Render(p => p.Id, p => p.Ten));
-            Assert.Equal("<li><label for= 'subfolder" + a.Id + "'>1.Phong A</label><input ng-click='_lblClickExpand(" + a.Id + ")'' type = 'checkbox' id='subfolder" + a.Id + "' /><ol id='" + a.Id + "'></ol></li>", nodeA.Render2(p => p.Id, p => p.Ten, p => p.PhongBanParentId, p => p.Loai, p => p.ThuTu));
+            Assert.Equal("<li><label for= 'subfolder" + a.Id + "'>1.Phong A</label><input ng-click='_lblClickExpand(" + a.Id + ")' type = 'checkbox' id='subfolder" + a.Id + "' /><ol id='" + a.Id + "'></ol></li>", nodeA.Render2(p => p.Id, p => p.Ten, p => p.PhongBanParentId, p => p.Loai, p => p.ThuTu));
             Assert.Equal("<li class='file'><label>1.To C</label></li>", nodeA.Children.Single().Render2(p => p.Id, p => p.Ten, p => p.PhongBanParentId, p => p.Loai, p => p.ThuTu));
             Assert.Equal(new[] { "To C", "Phong A", "So" }, nodeA.Children.Single().RenderList(p => p.Id, p => p.Ten, p => p.PhongBanParentId).Select(p => p.Ten));
             Assert.Equal(new[] { "So", "Phong A", "To C", "Phong B", "Chi cuc D", "Tram E", "Phong H" }, cay.GetList(p => p.Id, p => p.Ten).Select(p => p.Ten));

@@ -1,6 +1,7 @@
 // Stand-in for SQL Server (see StandInFactory): full-text CONTAINS(column, …, condition). The
-// condition is a phrase, in double quotes or not; a row matches where one of the columns holds
-// the phrase's words in that order as whole words, case aside.
+// condition is a phrase, in double quotes (a double quote inside it doubled) or not, and any
+// other quoting is a syntax error; a row matches where one of the columns holds the phrase's
+// words in that order as whole words, case aside.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -11,8 +12,12 @@ namespace SqlServerStandIn
     [SqliteFunction(Name = "CONTAINS", Arguments = -1, FuncType = FunctionType.Scalar)]
     public class ContainsFunction : SqliteFunction
     {
+        private static readonly Regex Phrase = new Regex("^\\s*(\"(?:[^\"]|\"\")*\"|[^\"]*)\\s*$");
+
         public override object Invoke(object[] args)
         {
+            if (!Phrase.IsMatch(Convert.ToString(args[args.Length - 1])))
+                throw new ArgumentException("Syntax error in the full-text search condition " + args[args.Length - 1]);
             var phrase = Words(args[args.Length - 1]);
             return phrase.Length > 0 && args.Take(args.Length - 1).Select(Words).Any(words =>
                 Enumerable.Range(0, Math.Max(0, words.Length - phrase.Length + 1)).Any(start => words.Skip(start).Take(phrase.Length).SequenceEqual(phrase))) ? 1 : 0;
