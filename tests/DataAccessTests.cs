@@ -77,18 +77,19 @@ namespace QUADARIO.Security.Tests
         public void ADistributedUnitOfWorkCommitsOnlyWhenCompletedAndEndsItsScope()
         {
             var ketQua = new List<TransactionStatus>();
+            TransactionCompletedEventHandler ghiLai = (s, e) => ketQua.Add(e.Transaction.TransactionInformation.Status);
             try
             {
                 using (var unitOfWork = new TrongPhamVi())
                 {
-                    Transaction.Current.TransactionCompleted += (s, e) => ketQua.Add(e.Transaction.TransactionInformation.Status);
+                    Transaction.Current.TransactionCompleted += ghiLai;
                     unitOfWork.Complete();
                 }
                 try
                 {
                     using (new TrongPhamVi())
                     {
-                        Transaction.Current.TransactionCompleted += (s, e) => ketQua.Add(e.Transaction.TransactionInformation.Status);
+                        Transaction.Current.TransactionCompleted += ghiLai;
                         throw new InvalidOperationException();
                     }
                 }

@@ -16,9 +16,10 @@ namespace SqlServerStandIn
 
         public override object Invoke(object[] args)
         {
-            if (!Phrase.IsMatch(Convert.ToString(args[args.Length - 1])))
-                throw new ArgumentException("Syntax error in the full-text search condition " + args[args.Length - 1]);
-            var phrase = Words(args[args.Length - 1]);
+            var condition = args[args.Length - 1];
+            if (!Phrase.IsMatch(Convert.ToString(condition)))
+                throw new ArgumentException("Syntax error in the full-text search condition " + condition);
+            var phrase = Words(condition);
             return phrase.Length > 0 && args.Take(args.Length - 1).Select(Words).Any(words =>
                 Enumerable.Range(0, Math.Max(0, words.Length - phrase.Length + 1)).Any(start => words.Skip(start).Take(phrase.Length).SequenceEqual(phrase))) ? 1 : 0;
         }
