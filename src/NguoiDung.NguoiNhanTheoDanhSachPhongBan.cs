@@ -42,7 +42,7 @@ namespace QUADARIO.Security
                 keyword = string.Format("\"{0}\"", keyword.Replace("\"", "\"\""));
                 if (type == "nd")
                 {
-                    var sqlPhongBan = @"select top 10 nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select top 10 nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
@@ -52,7 +52,7 @@ namespace QUADARIO.Security
                     var where = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND Contains (TenDayDu,@0)" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
                     // The inactive-department check sits outside the parentheses so it applies
                     // whatever the where text contains.
-                    var query = NDContext.Query(sqlPhongBan + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword);
+                    var query = NDContext.Query(sqlNguoiDung + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword);
                     foreach (var item in query)
                     {
                         var data = new DropdownDataSelect();
@@ -73,12 +73,12 @@ namespace QUADARIO.Security
                     // Same user query as "nd" but without TOP 10 and without a keyword condition,
                     // so every active user matching the pbIds and dvId filters is returned even
                     // though a keyword was given.
-                    var sqlPhongBan = @"select nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select nd.Id ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
                     var where = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var query = NDContext.Query(sqlPhongBan + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0");
+                    var query = NDContext.Query(sqlNguoiDung + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0");
                     foreach (var item in query)
                     {
                         var data = new DropdownDataSelect();
@@ -220,14 +220,14 @@ namespace QUADARIO.Security
                 }
                 else if (type == "ndpbdv")
                 {
-                    var sqlPhongBan = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
                     var where = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
                     // Select is lazy; AddRange enumerates it once, which is when the query results
                     // are mapped.
-                    var item4 = NDContext.Query(sqlPhongBan + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var dsNguoiDung = NDContext.Query(sqlNguoiDung + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nguoidung";
@@ -242,14 +242,14 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item4);
+                    datas.AddRange(dsNguoiDung);
                     // This second list has no TOP limit and no type filter, so in "ndpbdv" every
                     // active department or unit with a parent and a matching name is added after
                     // the users.
-                    var sqlDonVi = @"select pb.Id,pb.Ten, pb.Loai , dv.Id dvId, dv.Ten TenDonVi from PhongBan pb
+                    var sqlPhongBan = @"select pb.Id,pb.Ten, pb.Loai , dv.Id dvId, dv.Ten TenDonVi from PhongBan pb
                                 join PhongBan dv on dv.Id = pb.PhongBanParentId";
-                    var where1 = "Contains( pb.Ten,@0)" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var item5 = NDContext.Query(sqlDonVi + " Where (" + where1 + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var wherePhongBan = "Contains( pb.Ten,@0)" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
+                    var dsPhongBan = NDContext.Query(sqlPhongBan + " Where (" + wherePhongBan + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = item.Loai;
@@ -260,16 +260,16 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item5);
+                    datas.AddRange(dsPhongBan);
                 }
                 else if (type == "ndnhom")
                 {
-                    var sqlPhongBan = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
                     var where = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var item4 = NDContext.Query(sqlPhongBan + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var dsNguoiDung = NDContext.Query(sqlNguoiDung + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nguoidung";
@@ -284,13 +284,13 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item4);
+                    datas.AddRange(dsNguoiDung);
 
                     // Work groups are filtered by the unit they belong to (ThuocDonViId) rather
                     // than by a department join, and inactive flags are not checked for groups.
-                    var sqlDonVi = @"select * from NhomLamViec nhom";
-                    var where1 = "Contains( nhom.Ten,@0)" + (dvId.HasValue ? " AND nhom.ThuocDonViId =" + dvId.Value.ToString() : "");
-                    var item5 = NDContext.Query(sqlDonVi + " Where (" + where1 + ")", keyword).Select(item =>
+                    var sqlNhom = @"select * from NhomLamViec nhom";
+                    var whereNhom = "Contains( nhom.Ten,@0)" + (dvId.HasValue ? " AND nhom.ThuocDonViId =" + dvId.Value.ToString() : "");
+                    var dsNhom = NDContext.Query(sqlNhom + " Where (" + whereNhom + ")", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nhom";
@@ -299,14 +299,14 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item5);
+                    datas.AddRange(dsNhom);
                 }
                 else if (type == "nhomndphong")
                 {
                     // TenShow lists up to five member names joined by commas. STRING_AGG needs SQL
                     // Server 2017 or later. TOP 5 has no ORDER BY, so which five names appear is
                     // not fixed.
-                    var sqlPhongBan = @"SELECT nhom.Id, nhom.Ten,
+                    var sqlNhom = @"SELECT nhom.Id, nhom.Ten,
                                         (
                                             SELECT STRING_AGG(nd_sub.TenDayDu, ',') 
                                             FROM (
@@ -318,7 +318,7 @@ namespace QUADARIO.Security
                                         ) AS TenShow
                                     FROM NhomLamViec nhom with(nolock) ";
                     var where = "Contains(nhom.Ten,@0)" + (dvId.HasValue ? " AND nhom.ThuocDonViId =" + dvId.Value.ToString() : "");
-                    var item4 = NDContext.Query(sqlPhongBan + " Where " + where, keyword).Select(item =>
+                    var dsNhom = NDContext.Query(sqlNhom + " Where " + where, keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nhom";
@@ -328,13 +328,13 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item4);
+                    datas.AddRange(dsNhom);
 
-                    var sqlDonVi = @"select * from PhongBan pb";
+                    var sqlPhongBan = @"select * from PhongBan pb";
                     // Only rows of type phongban whose direct parent is dvId are included; deeper
                     // descendants are not.
-                    var where1 = "Contains(pb.Ten,@0) and pb.Loai='phongban'" + (dvId.HasValue ? " AND pb.PhongBanParentId =" + dvId.Value.ToString() : "");
-                    var item5 = NDContext.Query(sqlDonVi + " Where (" + where1 + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var wherePhongBan = "Contains(pb.Ten,@0) and pb.Loai='phongban'" + (dvId.HasValue ? " AND pb.PhongBanParentId =" + dvId.Value.ToString() : "");
+                    var dsPhongBan = NDContext.Query(sqlPhongBan + " Where (" + wherePhongBan + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = item.Loai;
@@ -343,16 +343,16 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item5);
+                    datas.AddRange(dsPhongBan);
 
-                    var sqlPhongBan1 = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
                     // Unlike the other user searches, this one ignores pbIds, so in "nhomndphong"
                     // users are limited only by unit.
-                    var where3 = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var item6 = NDContext.Query(sqlPhongBan1 + " Where (" + where3 + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var whereNguoiDung = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
+                    var dsNguoiDung = NDContext.Query(sqlNguoiDung + " Where (" + whereNguoiDung + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nguoidung";
@@ -367,19 +367,19 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item6);
+                    datas.AddRange(dsNguoiDung);
                 }
                 else
                 {
                     // This default branch is used for any type not matched above, including an
                     // empty one. It returns users first, then departments, each without a TOP
                     // limit.
-                    var sqlPhongBan = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select nd.Id ,pb.Id as PhongBanId, dv.Id as DonViId, dv.Ten as TenDonVi, nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
                     join PhongBan dv on dv.Id = nd.DonViId";
-                    var whereND = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var item5 = NDContext.Query(sqlPhongBan + " Where (" + whereND + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var whereNguoiDung = "nd.Loai IS NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 and Contains (TenDayDu,@0)" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
+                    var dsNguoiDung = NDContext.Query(sqlNguoiDung + " Where (" + whereNguoiDung + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = "nguoidung";
@@ -394,14 +394,14 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item5);
+                    datas.AddRange(dsNguoiDung);
 
-                    var sqlPhongBan1 = @"select pb.Id,pb.Ten, pb.Loai , dv.Id dvId, dv.Ten TenDonVi from PhongBan pb
+                    var sqlPhongBan = @"select pb.Id,pb.Ten, pb.Loai , dv.Id dvId, dv.Ten TenDonVi from PhongBan pb
                                 join PhongBan dv on dv.Id = pb.PhongBanParentId";
                     // Only rows of type phongban with a parent are added, so units themselves are
                     // not offered in this list.
-                    var whereND1 = "Contains( pb.Ten,@0)  and pb.Loai='phongban'" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var item6 = NDContext.Query(sqlPhongBan1 + " Where (" + whereND1 + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
+                    var wherePhongBan = "Contains( pb.Ten,@0)  and pb.Loai='phongban'" + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
+                    var dsPhongBan = NDContext.Query(sqlPhongBan + " Where (" + wherePhongBan + ") and ISNULL(pb.IsNotUse,0)=0", keyword).Select(item =>
                     {
                         var data = new DropdownDataSelect();
                         data.Loai = item.Loai;
@@ -412,7 +412,7 @@ namespace QUADARIO.Security
                         return data;
                     });
 
-                    datas.AddRange(item6);
+                    datas.AddRange(dsPhongBan);
                 }
             }
             else
@@ -422,7 +422,7 @@ namespace QUADARIO.Security
                     // Joining NguoiDungThuocNhomQuyen can yield one row per group membership. The
                     // filter on a single NhomQuyenId keeps each user to one row for that group, as
                     // long as each user belongs to that group only once.
-                    var sqlPhongBan = @"select top 10 nd.Id, nq.NhomQuyenId ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
+                    var sqlNguoiDung = @"select top 10 nd.Id, nq.NhomQuyenId ,pb.Id as PhongBanId,dv.Id as DonViId, dv.Ten as TenDonVi,nd.Email,nd.Photo,nd.HoVaTenDem, nd.Ten, pb.Ten as TenPhongBan from NguoiDung nd
                     join NhanVien nv on nd.Id = nv.NguoiDungId
                     join NguoiDungThuocNhomQuyen nq on nd.Id = nq.NguoiDungId
                     join PhongBan pb on pb.Id=nv.PhongBanId
@@ -430,7 +430,7 @@ namespace QUADARIO.Security
                     // 13 is the permission group id this listing is fixed to. Changing it changes
                     // who appears in the no-keyword listing.
                     var where = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND nq.NhomQuyenId = 13" + (!string.IsNullOrEmpty(pbIds) ? " AND pb.Id in (" + pbIds + ")" : "") + (dvId.HasValue ? " AND dv.Id =" + dvId.Value.ToString() : "");
-                    var query = NDContext.Query(sqlPhongBan + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0");
+                    var query = NDContext.Query(sqlNguoiDung + " Where (" + where + ") and ISNULL(pb.IsNotUse,0)=0");
                     foreach (var item in query)
                     {
                         var data = new DropdownDataSelect();
