@@ -24,8 +24,8 @@ namespace QUADARIO.Security
                 string key = "%" + keyword + "%";
                 // The double quotes make Contains treat the keyword as one phrase; a double quote
                 // inside the keyword is doubled, so it stays within the phrase.
-                string fulllText = "\"" + keyword.Replace("\"", "\"\"") + "\"";
-                string col = "select * from NguoiDung";
+                string fullText = "\"" + keyword.Replace("\"", "\"\"") + "\"";
+                string sql = "select * from NguoiDung";
                 string where = " Loai = 'khachhang'";
                 if(type == "cn")
                 {
@@ -50,12 +50,12 @@ namespace QUADARIO.Security
                 }
                 // With any other type, including empty, only the Loai filter applies.
                 var wh = " where " + (!string.IsNullOrWhiteSpace(where) ? where : "1=2");
-                // Values bind by position: keyword to @0, key to @1 and fulllText to @2. Each
+                // Values bind by position: keyword to @0, key to @1 and fullText to @2. Each
                 // clause uses only the ones it needs.
-                var result = NDContext.Query(col + wh, keyword, key, fulllText);
+                var result = NDContext.Query(sql + wh, keyword, key, fullText);
                 foreach (var item in result)
                 {
-                    var temp = new DropdownKhachHang()
+                    var khachHang = new DropdownKhachHang()
                     {
                         Id = item.Id,
                         TenDayDu = item.TenDayDu,
@@ -88,7 +88,7 @@ namespace QUADARIO.Security
                         IsToChuc = item.IsToChuc,
                         TenHienThi = item.TenDayDu,
                     };
-                    data.Add(temp);
+                    data.Add(khachHang);
                 }
             }
             return data;

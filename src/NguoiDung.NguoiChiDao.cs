@@ -30,7 +30,7 @@ namespace QUADARIO.Security
                     join PhongBan dv on dv.Id = nd.DonViId";
             // Loai must be NULL and KhongChoDangNhap unset or 0, so only ordinary users allowed to
             // log in are listed; @0 binds the group name from configuration.
-            var nd = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND nhom.Ten = @0" + (pbId.HasValue ?" AND pb.Id =" + pbId.Value.ToString():"") + (dvId.HasValue? " AND dv.Id =" + dvId.Value.ToString() : "");
+            var where = "nd.Loai is NULL AND ISNULL(nd.KhongChoDangNhap,0) = 0 AND nhom.Ten = @0" + (pbId.HasValue ?" AND pb.Id =" + pbId.Value.ToString():"") + (dvId.HasValue? " AND dv.Id =" + dvId.Value.ToString() : "");
             if (!string.IsNullOrEmpty(keyword))
             {
                 // Wrapping the keyword in double quotes makes CONTAINS treat it as one phrase, so
@@ -40,8 +40,8 @@ namespace QUADARIO.Security
                 keyword = string.Format(@"""{0}""", keyword.Replace("\"", "\"\""));
                 // CONTAINS requires a full-text index covering TenDayDu and nd.Email on the
                 // queried table; @1 is the quoted keyword passed as the third Query argument.
-                nd += " AND Contains((TenDayDu, nd.Email),@1)";
-                IEnumerable<dynamic> nguoidung = NDContext.Query(query + " Where " + nd, nhomQuyenChiDao, keyword);
+                where += " AND Contains((TenDayDu, nd.Email),@1)";
+                IEnumerable<dynamic> nguoidung = NDContext.Query(query + " Where " + where, nhomQuyenChiDao, keyword);
                 foreach (var item in nguoidung)
                 {
                     var nguoidungSelect = new DropdownDataSelect();
@@ -60,7 +60,7 @@ namespace QUADARIO.Security
             }
             else 
             {
-                IEnumerable<dynamic> nguoidung = NDContext.Query(query + " Where " + nd, nhomQuyenChiDao);
+                IEnumerable<dynamic> nguoidung = NDContext.Query(query + " Where " + where, nhomQuyenChiDao);
                 foreach (var item in nguoidung)
                 {
                     var nguoidungSelect = new DropdownDataSelect();

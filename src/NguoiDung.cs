@@ -99,12 +99,12 @@ namespace QUADARIO.Security
             var dsnguoidung = NDContext.NguoiDungs.All("Email != @0", null, 0, EmailNguoiDangNhap).ToList();
             foreach (var item in dsnguoidung)
             {
-                var newnnnn = new NguoiPhongBanNhomNhan();
-                newnnnn.Id = item.Id.Value;
-                newnnnn.Ten = item.HoVaTenDem + " " + item.Ten;
-                newnnnn.Email = item.Email;
-                newnnnn.TenLoai = "NGƯỜI DÙNG";
-                dsnguoiphongbannhomnhan.Add(newnnnn);
+                var nguoiNhan = new NguoiPhongBanNhomNhan();
+                nguoiNhan.Id = item.Id.Value;
+                nguoiNhan.Ten = item.HoVaTenDem + " " + item.Ten;
+                nguoiNhan.Email = item.Email;
+                nguoiNhan.TenLoai = "NGƯỜI DÙNG";
+                dsnguoiphongbannhomnhan.Add(nguoiNhan);
             }
             if (isDepartment)
             {
@@ -112,19 +112,19 @@ namespace QUADARIO.Security
                 var dsphongban = NDContext.PhongBans.All().ToList();
                 foreach (var item in dsphongban)
                 {
-                    var a = new NguoiPhongBanNhomNhan();
-                    a.Id = item.Id.Value;
-                    a.Ten = item.Ten;
+                    var nguoiNhan = new NguoiPhongBanNhomNhan();
+                    nguoiNhan.Id = item.Id.Value;
+                    nguoiNhan.Ten = item.Ten;
                     if (item.Email != null)
                     {
-                        a.Email = item.Email;
+                        nguoiNhan.Email = item.Email;
                     }
                     else
                     {
-                        a.Email = "chuaco";
+                        nguoiNhan.Email = "chuaco";
                     }
-                    a.TenLoai = "PHÒNG BAN";
-                    dsnguoiphongbannhomnhan.Add(a);
+                    nguoiNhan.TenLoai = "PHÒNG BAN";
+                    dsnguoiphongbannhomnhan.Add(nguoiNhan);
                 }
             }
             if (isGroup)
@@ -133,12 +133,12 @@ namespace QUADARIO.Security
                 var dsnhomlamviec = NDContext.NhomLamViecs.All().ToList();
                 foreach (var item in dsnhomlamviec)
                 {
-                    var a = new NguoiPhongBanNhomNhan();
-                    a.Id = item.Id.Value;
-                    a.Ten = item.Ten;
-                    a.Email = "chuaco";
-                    a.TenLoai = "NHÓM LÀM VIỆC";
-                    dsnguoiphongbannhomnhan.Add(a);
+                    var nguoiNhan = new NguoiPhongBanNhomNhan();
+                    nguoiNhan.Id = item.Id.Value;
+                    nguoiNhan.Ten = item.Ten;
+                    nguoiNhan.Email = "chuaco";
+                    nguoiNhan.TenLoai = "NHÓM LÀM VIỆC";
+                    dsnguoiphongbannhomnhan.Add(nguoiNhan);
                 }
             }
             return dsnguoiphongbannhomnhan;
