@@ -312,11 +312,11 @@ namespace QUADARIO.Security
                         // Looks in every tree still in the list, not only top-level entries, for
                         // the node that holds the parent id. This lets a child attach to a parent
                         // that was itself moved under another node earlier in the loop.
-                        var toList = listMenus.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.MenuChaId) != null);
-                        if (toList != -1)
+                        var parentIndex = listMenus.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.MenuChaId) != null);
+                        if (parentIndex != -1)
                         {
-                            TreeNode<Menu> ds = listMenus[toList].FindNode(n => n.Data.Id == node.Data.MenuChaId);
-                            ds.AddChild(node);
+                            TreeNode<Menu> parentNode = listMenus[parentIndex].FindNode(n => n.Data.Id == node.Data.MenuChaId);
+                            parentNode.AddChild(node);
                             // Once a node is attached under its parent it leaves the top-level
                             // list. The index is stepped back so the element that shifts into slot
                             // i is not skipped. Nodes whose parent is not found stay top-level,
@@ -344,22 +344,22 @@ namespace QUADARIO.Security
                 for (int i = 0; i < listMenus.Count; i++)
                 {
                     TreeNode<Menu> node = listMenus[i];
-                    var toList = listMenus.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.MenuChaId) != null);
+                    var parentIndex = listMenus.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.MenuChaId) != null);
                     // Permission for a menu is checked under object id "Menu_" plus the menu Id,
                     // with function id 1.
                     var coPhanQuyen = KiemTraQuyen("Menu_" + node.Data.Id, 1, emailNguoiDangNhap, nhomQuyenCuaNguoiDangNhap);
-                    if (toList != -1)
+                    if (parentIndex != -1)
                     {
-                        TreeNode<Menu> ds = listMenus[toList].FindNode(n => n.Data.Id == node.Data.MenuChaId);
+                        TreeNode<Menu> parentNode = listMenus[parentIndex].FindNode(n => n.Data.Id == node.Data.MenuChaId);
                         // A menu is nested only under a parent that has no DuongDan (a null or
                         // empty path). Children of linked menus stay at the top level and are not
                         // part of the returned root.
-                        if (ds.Data.DuongDan == "" || ds.Data.DuongDan == null)
+                        if (parentNode.Data.DuongDan == "" || parentNode.Data.DuongDan == null)
                         {
                             // An is set when the user has permission or when it was already true.
                             // An.Value throws if An is null.
                             node.Data.An = coPhanQuyen || node.Data.An.Value;
-                            ds.AddChild(node);
+                            parentNode.AddChild(node);
                             listMenus.RemoveAt(i);
                             i--;
                         }
@@ -387,11 +387,11 @@ namespace QUADARIO.Security
                 for (int i = 0; i < listMenu.Count; i++)
                 {
                     TreeNode<PhanMem> node = listMenu[i];
-                    var toList = listMenu.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.ParentId) != null);
-                    if (toList != -1)
+                    var parentIndex = listMenu.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.ParentId) != null);
+                    if (parentIndex != -1)
                     {
-                        TreeNode<PhanMem> ds = listMenu[toList].FindNode(n => n.Data.Id == node.Data.ParentId);
-                        ds.AddChild(node);
+                        TreeNode<PhanMem> parentNode = listMenu[parentIndex].FindNode(n => n.Data.Id == node.Data.ParentId);
+                        parentNode.AddChild(node);
                         listMenu.RemoveAt(i);
                         i--;
                     }
@@ -442,16 +442,16 @@ namespace QUADARIO.Security
                         for (int i = 0; i < listnode.Count; i++)
                         {
                             TreeNode<DonViHanhChinh> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.ChaId) != null);
-                            if (toList != -1)
+                            var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.ChaId) != null);
+                            if (parentIndex != -1)
                             {
-                                TreeNode<DonViHanhChinh> ds = listnode[toList].FindNode(x => x.Data.Id == node.Data.ChaId);
+                                TreeNode<DonViHanhChinh> parentNode = listnode[parentIndex].FindNode(x => x.Data.Id == node.Data.ChaId);
                                 // A child is attached only if its id is not already under that
                                 // parent, so duplicates are skipped. The node is still removed
                                 // from the top-level list either way.
-                                if (ds.FindNode(x => x.Data.Id == node.Data.Id) == null)
+                                if (parentNode.FindNode(x => x.Data.Id == node.Data.Id) == null)
                                 {
-                                    ds.AddChild(node);
+                                    parentNode.AddChild(node);
                                 }
                                 listnode.RemoveAt(i);
                                 i--;
@@ -485,11 +485,11 @@ namespace QUADARIO.Security
                         for (int i = 0; i < listnode.Count; i++)
                         {
                             TreeNode<PhongBan> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                            if (toList != -1)
+                            var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
+                            if (parentIndex != -1)
                             {
-                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node);
+                                TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
+                                parentNode.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
@@ -518,11 +518,11 @@ namespace QUADARIO.Security
                 for (int i = 0; i < listnode.Count; i++)
                 {
                     TreeNode<PhongBan> node = listnode[i];
-                    var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                    if (toList != -1)
+                    var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
+                    if (parentIndex != -1)
                     {
-                        TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                        ds.AddChild(node);
+                        TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
+                        parentNode.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -549,11 +549,11 @@ namespace QUADARIO.Security
                 for (int i = 0; i < listnode.Count; i++)
                 {
                     TreeNode<PhongBan> node = listnode[i];
-                    var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                    if (toList != -1)
+                    var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
+                    if (parentIndex != -1)
                     {
-                        TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                        ds.AddChild(node);
+                        TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
+                        parentNode.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -580,12 +580,12 @@ namespace QUADARIO.Security
                     // A node attaches either to its group parent (PhongBanTheoNhomParentId), or to
                     // the top root when its PhongBanParentId equals the root's own
                     // PhongBanParentId.
-                    var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanTheoNhomParentId || (x.Data.Id == phongBan.Id && x.Data.PhongBanParentId == node.Data.PhongBanParentId)) != null);
-                    if (toList != -1)
+                    var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanTheoNhomParentId || (x.Data.Id == phongBan.Id && x.Data.PhongBanParentId == node.Data.PhongBanParentId)) != null);
+                    if (parentIndex != -1)
                     {
-                        TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanTheoNhomParentId
+                        TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanTheoNhomParentId
                         || (n.Data.Id == phongBan.Id && n.Data.PhongBanParentId == node.Data.PhongBanParentId));
-                        ds.AddChild(node);
+                        parentNode.AddChild(node);
                         listnode.RemoveAt(i);
                         i--;
                     }
@@ -1114,11 +1114,11 @@ namespace QUADARIO.Security
                         for (int i = 0; i < listnode.Count; i++)
                         {
                             TreeNode<PhongBan> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                            if (toList != -1)
+                            var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
+                            if (parentIndex != -1)
                             {
-                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node);
+                                TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
+                                parentNode.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
@@ -1157,11 +1157,11 @@ namespace QUADARIO.Security
                         for (int i = 0; i < listnode.Count; i++)
                         {
                             TreeNode<PhongBan> node = listnode[i];
-                            var toList = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
-                            if (toList != -1)
+                            var parentIndex = listnode.FindIndex(n => n.FindNode(x => x.Data.Id == node.Data.PhongBanParentId) != null);
+                            if (parentIndex != -1)
                             {
-                                TreeNode<PhongBan> ds = listnode[toList].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
-                                ds.AddChild(node);
+                                TreeNode<PhongBan> parentNode = listnode[parentIndex].FindNode(n => n.Data.Id == node.Data.PhongBanParentId);
+                                parentNode.AddChild(node);
                                 listnode.RemoveAt(i);
                                 i--;
                             }
