@@ -602,8 +602,8 @@ namespace QUADARIO.Security
         /// </summary>
         public static string PhongBanTreeRendered(int? phongbanId, string expand = null)
         {
-            Clear("PhongBanTreeKey");
-            Clear("PhongBanTreeKey2");
+            Clear(PhongBanTreeKey);
+            Clear(PhongBanTreeKey_V2);
             var res = cache[PhongBanTreeRendered_V1] as string;
             if (!phongbanId.HasValue)
             {
@@ -620,9 +620,7 @@ namespace QUADARIO.Security
                 else
                     res = PhongBanTree_V2.FindNode(t => t.Data.Id == phongbanId).Render(t => t.Id, p => p.Ten, x => x.PhongBanTheoNhomParentId, y => y.Loai, i => i.ThuTu);
             }
-            {
-                Add(PhongBanTreeRendered_V1, res, DateTime.Now.AddHours(24), CacheItemPriority.Default);
-            }
+            Add(PhongBanTreeRendered_V1, res, DateTime.Now.AddHours(24), CacheItemPriority.Default);
             return res;
         }
 
@@ -633,42 +631,40 @@ namespace QUADARIO.Security
             // No id is looked up when phongbanId is null.
             res = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanId).Render2(t => t.Id, p => p.Ten, x => x.PhongBanParentId, y => y.Loai, i => i.ThuTu);
 
-            {
-                Add(PhongBanTreeRendered_V1, res, DateTime.Now.AddHours(24), CacheItemPriority.Default);
-            }
+            Add(PhongBanTreeRendered_V1, res, DateTime.Now.AddHours(24), CacheItemPriority.Default);
             return res;
         }
         public static string PhongBanTreeRenderByParent(int? phongbanParentId, string expand = null)
         {
-            Clear("PhongBanTreeKey");
-            Clear("PhongBanTreeKey2");
+            Clear(PhongBanTreeKey);
+            Clear(PhongBanTreeKey_V2);
             // Link captions come from the active language (KichHoat=1). Single expects one active
             // language and one translation each for Them, Sua, Xoa and XemNguoiDung.
-            var plRep = NDContext.NgonNgus.Single(@"KichHoat=1");
-            var themDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Them'", plRep.Id).Dich;
-            var suaDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Sua'", plRep.Id).Dich;
-            var xoaDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Xoa'", plRep.Id).Dich;
-            var xemND = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'XemNguoiDung'", plRep.Id).Dich;
+            var ngonNgu = NDContext.NgonNgus.Single(@"KichHoat=1");
+            var themDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Them'", ngonNgu.Id).Dich;
+            var suaDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Sua'", ngonNgu.Id).Dich;
+            var xoaDV = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'Xoa'", ngonNgu.Id).Dich;
+            var xemND = NDContext.BanDichs.Single(@"NgonNguId=@0 and TuKhoa = 'XemNguoiDung'", ngonNgu.Id).Dich;
 
-            IEnumerable<TreeNode<PhongBan>> node;
+            IEnumerable<TreeNode<PhongBan>> ds;
             // Only "cap" selects the V1 parent hierarchy here. A null expand falls to V2, which
             // differs from PhongBanTreeRendered.
             if (expand == "cap")
             {
                 if (!phongbanParentId.HasValue)
-                    node = PhongBanTree_V1.FindNode(t => !t.Data.PhongBanParentId.HasValue && !t.Data.PhongBanTheoNhomParentId.HasValue).Children;
+                    ds = PhongBanTree_V1.FindNode(t => !t.Data.PhongBanParentId.HasValue && !t.Data.PhongBanTheoNhomParentId.HasValue).Children;
                 else
-                    node = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children;
+                    ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children;
             }
             else
             {
                 if (!phongbanParentId.HasValue)
-                    node = PhongBanTree_V2.FindNode(t => !t.Data.PhongBanParentId.HasValue && !t.Data.PhongBanTheoNhomParentId.HasValue).Children.Where(t => t.Data.PhongBanTheoNhomParentId.HasValue);
+                    ds = PhongBanTree_V2.FindNode(t => !t.Data.PhongBanParentId.HasValue && !t.Data.PhongBanTheoNhomParentId.HasValue).Children.Where(t => t.Data.PhongBanTheoNhomParentId.HasValue);
                 else
-                    node = PhongBanTree_V2.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.PhongBanTheoNhomParentId.HasValue);
+                    ds = PhongBanTree_V2.FindNode(t => t.Data.Id == phongbanParentId).Children.Where(t => t.Data.PhongBanTheoNhomParentId.HasValue);
             }
             string str = "";
-            foreach (var c in node)
+            foreach (var c in ds)
             {
                 if (!c.IsLeaf)
                 {
@@ -707,10 +703,10 @@ namespace QUADARIO.Security
         public static string PhongBanCapTiepNhanTreeRenderByParent(int? phongbanParentId)
         {
 
-            var node = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children;
+            var ds = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId).Children;
 
             string str = "";
-            foreach (var c in node)
+            foreach (var c in ds)
             {
                 if (!c.IsLeaf)
                 {
@@ -742,7 +738,7 @@ namespace QUADARIO.Security
         }
         public static string DanhSachDonViTreeRenderByParent(int? phongbanParentId)
         {
-            Clear("PhongBanTreeKey");
+            Clear(PhongBanTreeKey);
             var node = PhongBanTree_V1.FindNode(t => t.Data.Id == phongbanParentId);
             List<TreeNode<PhongBan>> dsThuoc = null;
             // When the id is not in the tree, the children of the top root are listed instead.
@@ -877,16 +873,16 @@ namespace QUADARIO.Security
                 if (c.Data.Loai != "donvi")
                 {
 
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + HtmlTen(c.Data.Ten) + "</a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + HtmlTen(c.Data.Ten) + "</a>";
                     if (!c.IsLeaf)
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i>" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i>" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpand(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i>" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i>" + linkPhongBan + "</li>";
                     }
                 }
             }
@@ -897,8 +893,8 @@ namespace QUADARIO.Security
             {
                 // The full name is preferred. Otherwise the middle name and the given name are
                 // joined with no separator between them.
-                var a = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
-                    str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i>" + a + "</li>";
+                var linkNguoiDung = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
+                    str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i>" + linkNguoiDung + "</li>";
             }
 
 
@@ -914,18 +910,18 @@ namespace QUADARIO.Security
                 if (c.Data.Loai != "donvi")
                 {
 
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + HtmlTen(c.Data.Ten) + "</a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + HtmlTen(c.Data.Ten) + "</a>";
                     if (!c.IsLeaf)
                     {
                         // ng-model gets the value of Check itself, written out as text, not the
                         // name of a property.
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpand(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + linkPhongBan + "</li>";
                     }
                 }
             }
@@ -933,8 +929,8 @@ namespace QUADARIO.Security
             var listNguoiDung = NDContext.NguoiDungs.All(dsnd).ToList();
             foreach (var c in listNguoiDung)
             {
-                var a = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
-                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + a + "</li>";
+                var linkNguoiDung = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
+                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + linkNguoiDung + "</li>";
             }
 
 
@@ -959,23 +955,23 @@ namespace QUADARIO.Security
                 if (c.Data.Loai != "donvi")
                 {
                     // The department whose id equals pNgLogin gets the class spNameIn to mark it.
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
                     if (!c.IsLeaf)
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpand(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + linkPhongBan + "</li>";
                     }
                 }
             }
             foreach (var c in dsnvquery)
             {
-                var a = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
-                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + a + "</li>";
+                var linkNguoiDung = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
+                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + linkNguoiDung + "</li>";
             }
             return str;
         }
@@ -1000,23 +996,23 @@ namespace QUADARIO.Security
             {
                 if (c.Data.Loai != "donvi")
                 {
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
                     if (!c.IsLeaf)
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input type=\"checkbox\" ng-model=\"" + c.Data.Check + "\"  />" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpand(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + linkPhongBan + "</li>";
                     }
                 }
             }
             foreach (var c in dsnvquery)
             {
-                var a = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
-                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + a + "</li>";
+                var linkNguoiDung = "<a ng-click=\"_lblClickChose('nguoidung', " + c.Id + ")\">" + HtmlTen(c.TenDayDu != null ? c.TenDayDu : (c.HoVaTenDem + c.Ten)) + "</a>";
+                str += "<li id=\"idNhanVien" + c.Id + "\" class=\"liItem liNhanVien\"><i class=\"fa fa-user\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Id + "\"   ng-click=\"_checkBoxClickChose('nguoidung', " + c.Id + ")\"   type =\"checkbox\" />" + linkNguoiDung + "</li>";
             }
 
 
@@ -1045,16 +1041,16 @@ namespace QUADARIO.Security
             {
                 if (c.Data.Loai != "donvi")
                 {
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + "  <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\">" + "  <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
                     if (!c.IsLeaf)
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\" type=\"checkbox\"/>" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\" type=\"checkbox\"/>" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpandPhong(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + linkPhongBan + "</li>";
                     }
                 }
             }
@@ -1082,16 +1078,16 @@ namespace QUADARIO.Security
             {
                 if (c.Data.Loai != "donvi")
                 {
-                    var b = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
+                    var linkPhongBan = "<a ng-click=\"_lblClickChose('donvi', " + c.Data.Id + ")\"> <span class" + (c.Data.Id == pNgLogin ? "='spNameIn'" : "") + ">" + HtmlTen(c.Data.Ten) + "</span></a>";
                     if (!c.IsLeaf)
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\" type=\"checkbox\"  />" + b;
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\" type=\"checkbox\"  />" + linkPhongBan;
                         str += "<a class=\"clsaExpand\" ng-click=\"_lblClickExpandPhong(" + c.Data.Id + ")\"><i class=\"fa fa-caret-square-o-down\" aria-hidden=\"true\"></i></a>";
                         str += "</li>";
                     }
                     else
                     {
-                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + b + "</li>";
+                        str += "<li id=\"idPhongBan" + c.Data.Id + "\" class=\"liItem liPhongBan\"><i class=\"fa fa-building\" aria-hidden=\"true\"></i> <input class=\"CheckPhongBanId\" id=\"CheckPhongBan" + c.Data.Id + "\"   ng-click=\"_checkBoxPhongBanClick('donvi', " + c.Data.Id + ")\"   type =\"checkbox\" />" + linkPhongBan + "</li>";
                     }
                 }
             }
@@ -1149,7 +1145,6 @@ namespace QUADARIO.Security
                     {
                         var phongBan = NDContext.PhongBans.Single(@"PhongBanParentId is null");
                         res = new TreeNode<PhongBan>(phongBan);
-                        var all = NDContext.PhongBans.All();
                         // Only "donvi" rows with a CapTiepNhan level are loaded. The top root
                         // itself is not among them.
                         List<PhongBan> nodes = NDContext.PhongBans.All("Loai='donvi' and CapTiepNhan is not null", orderBy: "[PhongBanParentId], [ThuTu]").ToList();
