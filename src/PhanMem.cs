@@ -65,9 +65,9 @@ namespace QUADARIO.Security
                         var children = NDContext.PhanMems.All("ParentId = @0", null, 0, phanMem.Id).ToList() ;
                         if (children.Count() > 0)
                         {
-                            foreach (var childrenMenu in children)
+                            foreach (var child in children)
                             {
-                                unitOfWork.Delete(childrenMenu);
+                                unitOfWork.Delete(child);
                             }
                             unitOfWork.Delete(phanMem);
                         }

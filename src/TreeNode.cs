@@ -273,22 +273,22 @@ namespace QUADARIO.Security
         /// </summary>
         public Menu RenderList(Func<T, int?> getId, Func<T, string> getName, Func<T, string> getDuongDan, Func<T, bool?> getAnHien, Func<T, int?> getMenuCha, Func<T, int?> getThuTu, Func<T, string> getTenIcon)
         {
-            Menu DanhSachMenu = new Menu();
-            DanhSachMenu.Id = getId(Data).Value;
-            DanhSachMenu.Ten = getName(Data);
-            DanhSachMenu.DuongDan = getDuongDan(Data);
-            DanhSachMenu.An = getAnHien(Data);
-            DanhSachMenu.MenuChaId = getMenuCha(Data);
-            DanhSachMenu.ThuTu = getThuTu(Data);
-            DanhSachMenu.TenIcon = getTenIcon(Data);
-            DanhSachMenu.DanhSachMenuCons = new List<Menu>();
+            Menu menu = new Menu();
+            menu.Id = getId(Data).Value;
+            menu.Ten = getName(Data);
+            menu.DuongDan = getDuongDan(Data);
+            menu.An = getAnHien(Data);
+            menu.MenuChaId = getMenuCha(Data);
+            menu.ThuTu = getThuTu(Data);
+            menu.TenIcon = getTenIcon(Data);
+            menu.DanhSachMenuCons = new List<Menu>();
 
             if (IsLeaf == false)
             {
                 foreach (TreeNode<T> child in this.Children)
-                    DanhSachMenu.DanhSachMenuCons.Add(child.RenderList(getId, getName, getDuongDan, getAnHien, getMenuCha, getThuTu, getTenIcon));
+                    menu.DanhSachMenuCons.Add(child.RenderList(getId, getName, getDuongDan, getAnHien, getMenuCha, getThuTu, getTenIcon));
             }
-            return DanhSachMenu;
+            return menu;
 
         }
 
@@ -315,14 +315,14 @@ namespace QUADARIO.Security
         /// </summary>
         public DonViHanhChinh RenderDonViHanhChinhList(Func<T, DonViHanhChinh> donvihanhchinh)
         {
-            var plh = donvihanhchinh(Data);
-            plh.DanhSachDonViHanhChinh = new List<DonViHanhChinh>();
+            var dvhc = donvihanhchinh(Data);
+            dvhc.DanhSachDonViHanhChinh = new List<DonViHanhChinh>();
             if (IsLeaf == false)
             {
                 foreach (TreeNode<T> child in this.Children)
-                    plh.DanhSachDonViHanhChinh.Add(child.RenderDonViHanhChinhList(donvihanhchinh));
+                    dvhc.DanhSachDonViHanhChinh.Add(child.RenderDonViHanhChinhList(donvihanhchinh));
             }
-            return plh;
+            return dvhc;
         }
 
         /// <summary>
