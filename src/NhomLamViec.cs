@@ -19,7 +19,6 @@ namespace QUADARIO.Security
         {
             using (NDUnitOfWork _UnitOfWork = new NDUnitOfWork())
             {
-                int? id;
                 // System groups belong to no unit, so ThuocDonViId is always cleared before
                 // saving; Update does the same.
                 if (this.IsSystem)
@@ -29,10 +28,9 @@ namespace QUADARIO.Security
                 _UnitOfWork.Complete();
                 // Cleared only after Complete, so a failed save leaves the cached list untouched.
                 SecurityCache.Clear("NhomLamViecKey");
-                id = this.Id;
                 // Relies on the insert filling Id; if it is still null, .Value throws
                 // InvalidOperationException.
-                return id.Value;
+                return this.Id.Value;
             }
         }
 

@@ -17,7 +17,6 @@ namespace QUADARIO.Security
         {
             using (NDUnitOfWork _UnitOfWork = new NDUnitOfWork())
             {
-                int? id;
                 // System permission groups are never tied to a unit; ThuocDonViId is cleared here
                 // and again in Update.
                 if (this.IsSystem)
@@ -28,10 +27,9 @@ namespace QUADARIO.Security
                 // The cache is cleared after Complete, so a commit that throws leaves the cached
                 // list unchanged.
                 SecurityCache.Clear("NhomQuyenKey");
-                id = this.Id;
                 // Id must have been filled by the insert; a null Id makes .Value throw
                 // InvalidOperationException.
-                return id.Value;
+                return this.Id.Value;
             }
         }
 

@@ -28,7 +28,7 @@ namespace QUADARIO.Security
         {
             // @0 and @1 bind in order to the last two arguments, so doiTuongDuocPhanQuyen must
             // stay before chucNangId.
-            return NDContext.PhanQuyens.All("DoiTuongDuocPhanQuyenId = @0 AND  ChucNangId = @1", (string)null, 0, doiTuongDuocPhanQuyen, chucNangId);
+            return NDContext.PhanQuyens.All("DoiTuongDuocPhanQuyenId = @0 AND  ChucNangId = @1", null, 0, doiTuongDuocPhanQuyen, chucNangId);
         }
         #endregion
         #endregion
